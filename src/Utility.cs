@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class Utility : MonoBehaviour {
+
+	/// <summary>
+	/// Always returns 0.
+	/// </summary>
+	public static float GetOSVersion() {
+		
+		float VersionMajor = 0;
+	
+		
+		return VersionMajor;
+		
+	}
+}
