@@ -47,6 +47,7 @@ public static partial class Scenes
 		go.AddComponent<RectTransform>();
 		if (parent != null)
 			go.transform.parent = parent.transform;
+		go.transform.localPosition = Vector3.zero;
 		return go;
 	}
 
