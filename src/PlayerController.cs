@@ -191,6 +191,7 @@ public class PlayerController : MonoBehaviour
         _CurrentShieldSpawnTime = ShieldFirstSpawnDelay;
         _CurrentBombSpawnTime = BombFirstSpawnDelay;
         _CurrentAsteroidSpawnTime = AsteroidFirstSpawnDelay;
+        _CurrentSpeedSpawnTime = SpeedFirstSpawnDelay;
 
         _StartTime = Time.time;
         
