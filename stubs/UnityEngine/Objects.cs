@@ -174,7 +174,7 @@ namespace UnityEngine
 			set { if (gameObject != null) gameObject.name = value; else base.name = value; }
 		}
 
-		internal override bool IsDead() { return _destroyed || (gameObject != null && gameObject._destroyed); }
+		internal override bool IsDead() { return _destroyed || (!ReferenceEquals(gameObject, null) && gameObject._destroyed); }
 		internal Component CloneRaw() { return (Component)MemberwiseClone(); }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
