@@ -183,30 +183,28 @@ public static class Host
 
 	static void Show(GameObject go, List<GameObject> all, int depth)
 	{
+		int colliders = go.GetComponents<Collider>().Length;
+		if (!go.activeInHierarchy || (colliders > 0 && go.GetComponents<Component>().Length == 1 + colliders))
+			return;
+		string state = go.transform is RectTransform rect && Math.Abs(rect.localPosition.y) >= 1 ? " y=" + Round(rect.localPosition.y) : "";
+		foreach (Component c in go.GetComponents<Component>())
 		{
-			int colliders = go.GetComponents<Collider>().Length;
-			if (!go.activeInHierarchy || (colliders > 0 && go.GetComponents<Component>().Length == 1 + colliders))
-				return;
-			string state = go.transform is RectTransform rect && Math.Abs(rect.localPosition.y) >= 1 ? " y=" + Round(rect.localPosition.y) : "";
-			foreach (Component c in go.GetComponents<Component>())
-			{
-				if (c is Text text)
-					state += " text=\"" + text.text + "\"";
-				if (c is Image image)
-					state += " sprite=" + (image.sprite == null ? "none" : image.sprite.name) + " alpha=" + Round(image.color.a);
-				if (c is Graphic graphic && graphic.CanvasAlpha != 1)
-					state += " fade=" + Round(graphic.CanvasAlpha);
-				if (c is Toggle toggle)
-					state += " toggle=" + (toggle.isOn ? "on" : "off");
-				if (c is Slider slider)
-					state += " slider=" + Round(slider.value);
-				if (c is AudioSource audio && audio.isPlaying)
-					state += " audio" + Array.IndexOf(go.GetComponents<AudioSource>(), audio) + "=playing";
-				if (c is Rigidbody || c is Camera)
-					state += " position=" + go.transform.position;
-			}
-			Console.WriteLine(new string(' ', depth * 2) + go.name + state);
+			if (c is Text text)
+				state += " text=\"" + text.text + "\"";
+			if (c is Image image)
+				state += " sprite=" + (image.sprite == null ? "none" : image.sprite.name) + " alpha=" + Round(image.color.a);
+			if (c is Graphic graphic && graphic.CanvasAlpha != 1)
+				state += " fade=" + Round(graphic.CanvasAlpha);
+			if (c is Toggle toggle)
+				state += " toggle=" + (toggle.isOn ? "on" : "off");
+			if (c is Slider slider)
+				state += " slider=" + Round(slider.value);
+			if (c is AudioSource audio && audio.isPlaying)
+				state += " audio" + Array.IndexOf(go.GetComponents<AudioSource>(), audio) + "=playing";
 		}
+		if (!(go.transform is RectTransform) && (go.transform.position.sqrMagnitude > 0 || go.GetComponent<Rigidbody>() != null || go.GetComponent<Camera>() != null))
+			state += " position=" + go.transform.position;
+		Console.WriteLine(new string(' ', depth * 2) + go.name + state);
 		foreach (GameObject child in all)
 			if (child.transform.parent == go.transform)
 				Show(child, all, depth + 1);
