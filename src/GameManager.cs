@@ -332,9 +332,9 @@ public class GameManager : MonoBehaviour {
 
 			BinaryFormatter bf = new BinaryFormatter();
 			bf.Binder = new SaveDataBinder();
-			FileStream file =File.Open(Application.persistentDataPath + "/gamedata.bin", FileMode.Open);
-			GameData data = bf.Deserialize(file) as GameData;
-			file.Close();
+			GameData data;
+			using (FileStream file =File.Open(Application.persistentDataPath + "/gamedata.bin", FileMode.Open))
+				data = bf.Deserialize(file) as GameData;
 
 				for (int i = 0; i < 8; i++)
 				{
@@ -414,9 +414,9 @@ public class GameManager : MonoBehaviour {
 			
 			BinaryFormatter bf = new BinaryFormatter();
 			bf.Binder = new SaveDataBinder();
-			FileStream file =File.Open(Application.persistentDataPath + "/bravery.bin", FileMode.Open);
-			BraveryData data = bf.Deserialize(file) as BraveryData;
-			file.Close();
+			BraveryData data;
+			using (FileStream file =File.Open(Application.persistentDataPath + "/bravery.bin", FileMode.Open))
+				data = bf.Deserialize(file) as BraveryData;
 			
 			_Bravery = data.Bravery;
 			TiltSensitivity = data.TiltSensitivity;

@@ -1,0 +1,47 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>J13 social and J14 ads and links, through the service stand-ins.</summary>
+public class ServiceTests
+{
+	[Fact]
+	public void SocialButtonsAreDimmedAndAskForSignInUntilSignedInThenOpenLeaderboardsAndAchievements()
+	{
+		string output = new HostProcess().Run("click LoadGame", "click GoFromHelpToMainMenu", "run 1",
+			"click ShowLeaderboards", "show", "click CancelSocialLogin", "click ShowAchievements", "show",
+			"click LoginSocial", "run 1", "show", "click ShowLeaderboards", "click ShowAchievements");
+		string[][] shows = Read.Shows(output).ToArray();
+		string[] buttons = { "LeaderboardButton", "AchievementsButton", "MultiplayerButton" };
+		foreach (string[] before in shows.Take(2))
+		{
+			Assert.True(Read.Has(before, "SocialLoginPanel"));
+			Assert.All(buttons, b => Assert.EndsWith("fade=0.5", Read.Line(before, b)));
+		}
+		Assert.False(Read.Has(shows[2], "SocialLoginPanel"));
+		Assert.All(buttons, b => Assert.DoesNotContain("fade=", Read.Line(shows[2], b)));
+		int signIn = output.IndexOf("Play Games: signed in");
+		Assert.NotEqual(-1, signIn);
+		Assert.True(output.IndexOf("Play Games: leaderboards shown") > signIn);
+		Assert.True(output.IndexOf("Play Games: achievements shown") > signIn);
+	}
+
+	[Fact]
+	public void BootAdShowsOnceInterstitialsAtMostOnceAMinuteRewardedVideoPaysTwoCoinsAndLinksOpen()
+	{
+		HostProcess game = new HostProcess();
+		string output = game.Run(20, "click LoadGame", "click GoFromHelpToMainMenu", "run 5", "click ShowRewardedVideo",
+			"click ShowMoreApps", "click RateApp", "click GotoGooglePlay", "click GotoAppStore",
+			"click GoFromMainMenuToShop", "run 1", "show", "click StartLevel 1", "run 0.1",
+			"click OnRestartClicked", "run 0.1", "click OnRestartClicked", "click OnPauseClicked", "run 60", "click OnRestartClicked");
+		string[] lines = Read.Lines(output);
+		Assert.Single(Regex.Matches(output.Substring(0, output.IndexOf("Dropper1")), "AppLovin: interstitial shown"));
+		Assert.Equal(3, Regex.Matches(output, "AppLovin: interstitial shown").Count);
+		Assert.Equal("BraveryPointText text=\"5\"", Read.Line(Read.Shows(output)[0], "BraveryPointText"));
+		Assert.Equal(5, Read.Saved(game, "bravery.bin", "Bravery"));
+		Assert.Contains("Chartboost: more apps shown at Default", lines);
+		Assert.Contains("Application.OpenURL market://details?id=com.example.gravityrunner", lines);
+		Assert.Contains("Application.OpenURL https://play.google.com/store/apps/details?id=com.example.gravityrunner", lines);
+		Assert.Contains("Application.OpenURL https://itunes.apple.com/us/app/rage-quit-racer-free/id0000000000", lines);
+	}
+}
