@@ -69,7 +69,7 @@ public class MenuTests
 	public void StartingAnUnlockedTunnelRequestsItsScene()
 	{
 		string output = new HostProcess().Run(20, ToLevelSelect.Append("click StartLevel 1").ToArray());
-		Assert.Contains("Dropper1", output);
+		Assert.Contains("Loading scene Dropper1", output);
 	}
 
 	[Fact]

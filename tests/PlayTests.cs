@@ -1,33 +1,9 @@
-using System;
-using System.Linq;
+using System.Collections.Generic;
 using Xunit;
 
 /// <summary>The play jobs (J8-J10), driven through the host's typed commands on short tunnels.</summary>
 public class PlayTests
 {
-	/// <summary>The screens printed by each `show`, in order.</summary>
-	static string[] Screens(string output)
-	{
-		return output.Split("[scene ").Skip(1).ToArray();
-	}
-
-	/// <summary>The line of the named object on a screen, unindented, or null when it is not shown.</summary>
-	static string Line(string screen, string name)
-	{
-		foreach (string line in screen.Split('\n'))
-		{
-			string t = line.Trim();
-			if (t == name || t.StartsWith(name + " "))
-				return t;
-		}
-		return null;
-	}
-
-	static int Count(string output, string text)
-	{
-		return output.Split(text).Length - 1;
-	}
-
 	[Fact]
 	public void PlayATunnel()
 	{
@@ -38,22 +14,22 @@ public class PlayTests
 			"axis Vertical 1", "run 0.5", "show", "axis Vertical 0",
 			"run 16", "show",
 			"click RestartLevel", "axis Horizontal 1", "run 16", "show");
-		string[] s = Screens(output);
+		List<string[]> s = Read.Shows(output);
 		Assert.Contains("Loading scene Dropper1", output);
-		Assert.Equal("RightIndicator sprite=RightPressed alpha=1", Line(s[0], "RightIndicator"));
-		Assert.Equal("LeftIndicator sprite=LeftPressed alpha=1", Line(s[1], "LeftIndicator"));
+		Assert.Equal("RightIndicator sprite=RightPressed alpha=1", Read.Line(s[0], "RightIndicator"));
+		Assert.Equal("LeftIndicator sprite=LeftPressed alpha=1", Read.Line(s[1], "LeftIndicator"));
 		// Holding Vertical spends one boost, not all three.
-		Assert.Equal("GuiBoost3 sprite=GuiBoost3 alpha=0", Line(s[2], "GuiBoost3"));
-		Assert.Equal("GuiBoost2 sprite=GuiBoost2 alpha=1", Line(s[2], "GuiBoost2"));
-		Assert.StartsWith("RoundOver", s[3]);
-		Assert.Equal("GuiTitle text=\"DROP SUCCESS!\"", Line(s[3], "GuiTitle"));
-		Assert.NotEqual("GuiScore text=\"score:0\"", Line(s[3], "GuiScore"));
+		Assert.Equal("GuiBoost3 sprite=GuiBoost3 alpha=0", Read.Line(s[2], "GuiBoost3"));
+		Assert.Equal("GuiBoost2 sprite=GuiBoost2 alpha=1", Read.Line(s[2], "GuiBoost2"));
+		Assert.Equal("RoundOver]", s[3][0]);
+		Assert.Equal("GuiTitle text=\"DROP SUCCESS!\"", Read.Line(s[3], "GuiTitle"));
+		Assert.NotEqual("GuiScore text=\"score:0\"", Read.Line(s[3], "GuiScore"));
 		// Steering right all the way down hits platforms until the shields run out.
-		Assert.Equal("GuiTitle text=\"DROP FAILED!\"", Line(s[4], "GuiTitle"));
+		Assert.Equal("GuiTitle text=\"DROP FAILED!\"", Read.Line(s[4], "GuiTitle"));
 
 		output = host.Run(16, "click LoadGame", "click GoFromMainMenuToSettings", "set TouchToggle on",
 			"click StartLevel 1", "touch 100 540", "run 0.1", "show");
-		Assert.Equal("LeftIndicator sprite=LeftPressed alpha=1", Line(Screens(output)[0], "LeftIndicator"));
+		Assert.Equal("LeftIndicator sprite=LeftPressed alpha=1", Read.Line(Read.Shows(output)[0], "LeftIndicator"));
 	}
 
 	[Fact]
@@ -65,17 +41,17 @@ public class PlayTests
 			"key Escape", "run 1", "show", "run 1", "show",
 			"key Escape", "run 1", "show",
 			"click OnRestartClicked", "click OnQuitClicked");
-		string[] s = Screens(output);
-		Assert.Equal("PauseMenuPanel", Line(s[0], "PauseMenuPanel"));
-		Assert.Null(Line(s[0], "PauseButton"));
-		Assert.Equal(Line(s[0], "GuiTime"), Line(s[1], "GuiTime"));
-		Assert.Equal("PauseMenuPanel y=-1000", Line(s[2], "PauseMenuPanel"));
-		Assert.NotEqual(Line(s[1], "GuiTime"), Line(s[2], "GuiTime"));
-		Assert.Equal("PauseMenuPanel", Line(s[3], "PauseMenuPanel"));
-		Assert.Equal(Line(s[3], "GuiTime"), Line(s[4], "GuiTime"));
-		Assert.Equal("PauseMenuPanel y=-1000", Line(s[5], "PauseMenuPanel"));
-		Assert.NotEqual(Line(s[4], "GuiTime"), Line(s[5], "GuiTime"));
-		string after = s[5];
+		List<string[]> s = Read.Shows(output);
+		Assert.Equal("PauseMenuPanel", Read.Line(s[0], "PauseMenuPanel"));
+		Assert.False(Read.Has(s[0], "PauseButton"));
+		Assert.Equal(Read.Line(s[0], "GuiTime"), Read.Line(s[1], "GuiTime"));
+		Assert.Equal("PauseMenuPanel y=-1000", Read.Line(s[2], "PauseMenuPanel"));
+		Assert.NotEqual(Read.Line(s[1], "GuiTime"), Read.Line(s[2], "GuiTime"));
+		Assert.Equal("PauseMenuPanel", Read.Line(s[3], "PauseMenuPanel"));
+		Assert.Equal(Read.Line(s[3], "GuiTime"), Read.Line(s[4], "GuiTime"));
+		Assert.Equal("PauseMenuPanel y=-1000", Read.Line(s[5], "PauseMenuPanel"));
+		Assert.NotEqual(Read.Line(s[4], "GuiTime"), Read.Line(s[5], "GuiTime"));
+		string after = output.Substring(output.LastIndexOf("[scene "));
 		Assert.InRange(after.IndexOf("Loading scene Dropper1"), 0, after.IndexOf("Loading scene MainMenu"));
 	}
 
@@ -88,29 +64,29 @@ public class PlayTests
 			"click NextLevel", "run 16", "click NextLevel", "run 16", "click NextLevel", "run 16",
 			"click NextLevel", "run 16", "show",
 			"click NextLevel", "show", "click BackToMainMenu");
-		string[] s = Screens(output);
+		List<string[]> s = Read.Shows(output);
 		// Completing tunnel 4 unlocks tunnel 5 (Alcaz), shown in place of the stats.
-		Assert.Equal("TunnelText text=\"Alcaz\"", Line(s[0], "TunnelText"));
-		Assert.Null(Line(s[0], "StatsPanel"));
-		Assert.Equal(2, Count(output, "Loading scene Dropper4"));
-		Assert.Null(Line(s[1], "UnlockPanel"));
-		Assert.Equal("GuiTitle text=\"DROP SUCCESS!\"", Line(s[1], "GuiTitle"));
-		string score = Line(s[1], "GuiScore").Split(':')[1];
-		Assert.Equal("GuiBestScore text=\"best:" + score, Line(s[1], "GuiBestScore"));
+		Assert.Equal("TunnelText text=\"Alcaz\"", Read.Line(s[0], "TunnelText"));
+		Assert.False(Read.Has(s[0], "StatsPanel"));
+		Assert.Equal(2, output.Split("Loading scene Dropper4").Length - 1);
+		Assert.False(Read.Has(s[1], "UnlockPanel"));
+		Assert.Equal("GuiTitle text=\"DROP SUCCESS!\"", Read.Line(s[1], "GuiTitle"));
+		string score = Read.Line(s[1], "GuiScore").Split(':')[1];
+		Assert.Equal("GuiBestScore text=\"best:" + score, Read.Line(s[1], "GuiBestScore"));
 		for (int tunnel = 5; tunnel <= 8; tunnel++)
 			Assert.Contains("Loading scene Dropper" + tunnel, output);
-		Assert.Equal("GuiTitle text=\"DROP SUCCESS!\"", Line(s[2], "GuiTitle"));
-		Assert.StartsWith("GameComplete", s[3]);
+		Assert.Equal("GuiTitle text=\"DROP SUCCESS!\"", Read.Line(s[2], "GuiTitle"));
+		Assert.Equal("GameComplete]", s[3][0]);
 		Assert.Contains("Loading scene MainMenu", s[3]);
 
 		// The next start: six tunnels completed at 2 coins each on top of the first 3, and the
 		// best score kept over a worse round.
 		output = host.Run(16, "click LoadGame", "click GoFromMainMenuToShop", "run 1", "show",
 			"click StartLevel 4", "axis Horizontal 1", "run 16", "show");
-		s = Screens(output);
-		Assert.Equal("BraveryPointText text=\"15\"", Line(s[0], "BraveryPointText"));
-		Assert.Equal("GuiTitle text=\"DROP FAILED!\"", Line(s[1], "GuiTitle"));
-		Assert.NotEqual("GuiScore text=\"score:" + score, Line(s[1], "GuiScore"));
-		Assert.Equal("GuiBestScore text=\"best:" + score, Line(s[1], "GuiBestScore"));
+		s = Read.Shows(output);
+		Assert.Equal("BraveryPointText text=\"15\"", Read.Line(s[0], "BraveryPointText"));
+		Assert.Equal("GuiTitle text=\"DROP FAILED!\"", Read.Line(s[1], "GuiTitle"));
+		Assert.NotEqual("GuiScore text=\"score:" + score, Read.Line(s[1], "GuiScore"));
+		Assert.Equal("GuiBestScore text=\"best:" + score, Read.Line(s[1], "GuiBestScore"));
 	}
 }

@@ -27,6 +27,19 @@ public class ServiceTests
 	}
 
 	[Fact]
+	public void RoundEndReportsScoreAndTimeAndEachAchievementOnceThenSavesIt()
+	{
+		HostProcess game = new HostProcess();
+		string first = game.Run(16, "click StartGame", "click StartLevel 1", "run 16", "click RestartLevel", "run 16");
+		string next = game.Run(16, "click StartGame", "click StartLevel 1", "run 16");
+		Assert.Matches("Play Games: score [1-9][0-9]* reported to LEADERBOARD_ID_01", first);
+		Assert.Matches("Play Games: score [1-9][0-9]* reported to LEADERBOARD_ID_09", first);
+		Assert.Single(Regex.Matches(first, "achievement ACHIEVEMENT_ID_01 progress 100 reported"));
+		Assert.DoesNotContain("ACHIEVEMENT_ID_01", next);
+		Assert.True(((bool[])Read.Saved(game, "gamedata.bin", "AchievmentAwarded"))[0]);
+	}
+
+	[Fact]
 	public void BootAdShowsOnceInterstitialsAtMostOnceAMinuteRewardedVideoPaysTwoCoinsAndLinksOpen()
 	{
 		HostProcess game = new HostProcess();
