@@ -12,7 +12,7 @@ public class PlayTests
 			"axis Horizontal 1", "run 0.1", "show", "axis Horizontal 0",
 			"tilt -1 0 -1", "run 0.1", "show", "tilt 0 0 -1",
 			"axis Vertical 1", "run 0.5", "show", "axis Vertical 0",
-			"run 16", "show",
+			"run 9", "show", "run 7", "show",
 			"click RestartLevel", "axis Horizontal 1", "run 16", "show");
 		List<string[]> s = Read.Shows(output);
 		Assert.Contains("Loading scene Dropper1", output);
@@ -21,11 +21,14 @@ public class PlayTests
 		// Holding Vertical spends one boost, not all three.
 		Assert.Equal("GuiBoost3 sprite=GuiBoost3 alpha=0", Read.Line(s[2], "GuiBoost3"));
 		Assert.Equal("GuiBoost2 sprite=GuiBoost2 alpha=1", Read.Line(s[2], "GuiBoost2"));
-		Assert.Equal("RoundOver]", s[3][0]);
-		Assert.Equal("GuiTitle text=\"DROP SUCCESS!\"", Read.Line(s[3], "GuiTitle"));
-		Assert.NotEqual("GuiScore text=\"score:0\"", Read.Line(s[3], "GuiScore"));
+		// Trains cross the chamber; bombs and asteroids rise towards the ball.
+		foreach (string hazard in new[] { "Train(Clone)", "Bomb(Clone)", "Asteroid(Clone)" })
+			Assert.True(Read.Has(s[3], hazard), hazard);
+		Assert.Equal("RoundOver]", s[4][0]);
+		Assert.Equal("GuiTitle text=\"DROP SUCCESS!\"", Read.Line(s[4], "GuiTitle"));
+		Assert.NotEqual("GuiScore text=\"score:0\"", Read.Line(s[4], "GuiScore"));
 		// Steering right all the way down hits platforms until the shields run out.
-		Assert.Equal("GuiTitle text=\"DROP FAILED!\"", Read.Line(s[4], "GuiTitle"));
+		Assert.Equal("GuiTitle text=\"DROP FAILED!\"", Read.Line(s[5], "GuiTitle"));
 
 		output = host.Run(16, "click LoadGame", "click GoFromMainMenuToSettings", "set TouchToggle on",
 			"click StartLevel 1", "touch 100 540", "run 0.1", "show");
