@@ -9,18 +9,6 @@ public static partial class Scenes
 {
 	static readonly string[] TunnelNames = { "Trin", "Sigma5", "Gazen", "Orun", "Alcaz", "Friza", "Helio", "Goran" };
 
-	static partial void MoreScenes(string name, ref Action build)
-	{
-		if (name.StartsWith("Dropper") && int.TryParse(name.Substring(7), out int mode) && mode >= 1 && mode <= 8)
-			build = () => Dropper(mode);
-		else if (name == "RoundOver")
-			build = RoundOver;
-		else if (name == "RoundOverMultiplayer")
-			build = RoundOverMultiplayer;
-		else if (name == "GameComplete")
-			build = () => Obj("GameComplete").AddComponent<GameCompleteController>();
-	}
-
 	static Image[] Pictures(string name, int count, GameObject parent)
 	{
 		List<Image> images = new List<Image>();
@@ -29,23 +17,14 @@ public static partial class Scenes
 		return images.ToArray();
 	}
 
-	/// <summary>An asset object with a collider and a controller, for Instantiate.</summary>
-	static GameObject Prefab<T>(string name, Collider collider) where T : Component, new()
-	{
-		GameObject prefab = Engine.Prefab(name);
-		prefab.AddComponent<T>();
-		if (collider != null)
-			prefab.AddComponent(collider.GetType());
-		return prefab;
-	}
-
-	static GameObject Pickup<T>(string name) where T : Component, new()
+	/// <summary>An asset object with its controller and a sphere collider, for Instantiate.</summary>
+	static GameObject Prefab<T>(string name, bool trigger) where T : Component, new()
 	{
 		GameObject prefab = Engine.Prefab(name);
 		prefab.AddComponent<T>();
 		SphereCollider sphere = prefab.AddComponent<SphereCollider>();
 		sphere.radius = 4;
-		sphere.isTrigger = true;
+		sphere.isTrigger = trigger;
 		return prefab;
 	}
 
@@ -92,18 +71,15 @@ public static partial class Scenes
 		player.Tunnel = tunnel;
 		player.Obstacles = obstacles;
 
-		GameObject train = Prefab<TrainController>("Train", null);
+		GameObject train = Engine.Prefab("Train");
+		train.AddComponent<TrainController>();
 		train.AddComponent<BoxCollider>().size = new Vector3(40, 20, 20);
 		player.TrainPrefabs = new[] { train };
-		player.ScorePickupPrefab = Pickup<PickupController>("ScorePickup");
-		player.ShieldPickupPrefab = Pickup<ShieldController>("ShieldPickup");
-		player.SpeedPickupPrefab = Pickup<SpeedController>("SpeedPickup");
-		player.BombPrefab = Engine.Prefab("Bomb");
-		player.BombPrefab.AddComponent<BombController>();
-		player.BombPrefab.AddComponent<SphereCollider>().radius = 4;
-		player.AsteroidPrefab = Engine.Prefab("Asteroid");
-		player.AsteroidPrefab.AddComponent<AsteroidController>();
-		player.AsteroidPrefab.AddComponent<SphereCollider>().radius = 4;
+		player.ScorePickupPrefab = Prefab<PickupController>("ScorePickup", true);
+		player.ShieldPickupPrefab = Prefab<ShieldController>("ShieldPickup", true);
+		player.SpeedPickupPrefab = Prefab<SpeedController>("SpeedPickup", true);
+		player.BombPrefab = Prefab<BombController>("Bomb", false);
+		player.AsteroidPrefab = Prefab<AsteroidController>("Asteroid", false);
 		player.AsteroidPrefab.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new Vector3[12] };
 		player.ExplosionPrefab = Engine.Prefab("Explosion");
 		player.ScoreExplosionPrefab = Engine.Prefab("ScoreExplosion");

@@ -18,17 +18,16 @@ public static partial class Scenes
 			return Boot;
 		case "MainMenu":
 			return MainMenu;
+		case "RoundOver":
+			return RoundOver;
+		case "RoundOverMultiplayer":
+			return RoundOverMultiplayer;
+		case "GameComplete":
+			return () => Obj("GameComplete").AddComponent<GameCompleteController>();
 		}
-		return More(name);
-	}
-
-	static partial void MoreScenes(string name, ref Action build);
-
-	static Action More(string name)
-	{
-		Action build = null;
-		MoreScenes(name, ref build);
-		return build;
+		if (name.StartsWith("Dropper") && int.TryParse(name.Substring(7), out int mode) && mode >= 1 && mode <= 8)
+			return () => Dropper(mode);
+		return null;
 	}
 
 	// Placeholder helpers.

@@ -35,16 +35,18 @@ namespace UnityEngine
 		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
+		/// <summary>The object itself, or the object a component is on.</summary>
+		static GameObject Holder(Object o) { return o as GameObject ?? ((Component)o).gameObject; }
+
 		public static Object Instantiate(Object original)
 		{
-			GameObject source = original as GameObject ?? ((Component)original).gameObject;
+			GameObject source = Holder(original);
 			return Engine.Clone(source, original, source.transform.position, source.transform.rotation);
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			GameObject source = original as GameObject ?? ((Component)original).gameObject;
-			return Engine.Clone(source, original, position, rotation);
+			return Engine.Clone(Holder(original), original, position, rotation);
 		}
 
 		public static void Destroy(Object obj) { Engine.DestroyNow(obj); }
@@ -52,8 +54,7 @@ namespace UnityEngine
 
 		public static void DontDestroyOnLoad(Object target)
 		{
-			GameObject go = target as GameObject ?? ((Component)target).gameObject;
-			go._keep = true;
+			Holder(target)._keep = true;
 		}
 
 		public static T FindObjectOfType<T>() where T : Object
@@ -217,7 +218,7 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time)
 		{
-			Engine.Invokes.Add(new Engine.Pending { Owner = this, Method = methodName, Due = Time.time + time });
+			Engine.Timers.Add(new Engine.Pending { Owner = this, Method = methodName, Due = Time.time + time });
 		}
 	}
 

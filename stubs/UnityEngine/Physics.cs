@@ -113,22 +113,14 @@ namespace UnityEngine
 		{
 			if (mine.isTrigger || other.isTrigger)
 			{
-				Send(mine.gameObject, "OnTriggerEnter", other);
-				Send(other.gameObject, "OnTriggerEnter", mine);
+				mine.gameObject.SendMessage("OnTriggerEnter", other);
+				other.gameObject.SendMessage("OnTriggerEnter", mine);
 				return;
 			}
 			Rigidbody otherBody = other.GetComponent<Rigidbody>();
 			Vector3 relative = body.velocity - (otherBody != null ? otherBody.velocity : Vector3.zero);
-			Send(mine.gameObject, "OnCollisionEnter", new Collision { gameObject = other.gameObject, collider = other, relativeVelocity = relative });
-			Send(other.gameObject, "OnCollisionEnter", new Collision { gameObject = mine.gameObject, collider = mine, relativeVelocity = -relative });
-		}
-
-		static void Send(GameObject go, string method, object arg)
-		{
-			if (go != null)
-				foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>())
-					if (b.enabled)
-						Engine.Call(b, method, arg);
+			mine.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = other.gameObject, collider = other, relativeVelocity = relative });
+			other.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = mine.gameObject, collider = mine, relativeVelocity = -relative });
 		}
 	}
 }
