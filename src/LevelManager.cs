@@ -143,6 +143,7 @@ public class LevelManager : MonoBehaviour, ReplaysListener
 		{
 			_MultiplayerIngameController.SendQuit();
 			GameManager.Instance.LevelWon = GameManager.eWinType.Lost;
+			_MultiplayerIngameController.Player.GetComponent<PlayerController>().UpdateStats();
 			GameManager.Instance.RoundFailed();
 		}
 		else

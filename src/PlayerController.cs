@@ -531,6 +531,8 @@ public class PlayerController : MonoBehaviour
 		UpdateStatsUI();
 
         UpdateRadIndicatorUI();
+        if (_RadEnabled && Time.time - _RadStartTime > _RadDuration)
+            DisableRadMultiplier();
 
         UpdateMultiplayerUI();
     }
@@ -613,8 +615,6 @@ public class PlayerController : MonoBehaviour
 
     public void HitScorePickup()
     {
-        // The score is added before the expiry check below, so a star taken after _RadDuration
-        // still counts double.
         UpdateScore(50);
         _ScorePickupAudio.Play();
 
@@ -623,7 +623,7 @@ public class PlayerController : MonoBehaviour
 
         if (_RadEnabled)
         {
-            // Expiry is checked only here, when a star is collected.
+            // Expiry is also checked each frame in Update.
             if (Time.time - _RadStartTime > _RadDuration)
             {
                 DisableRadMultiplier();
@@ -859,6 +859,7 @@ public class PlayerController : MonoBehaviour
 
     public void FinishedMultiplayer()
     {
+        Time.timeScale = 1f;
         UpdateStats();
         GameManager.Instance.RoundComplete();
     }

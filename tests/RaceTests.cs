@@ -77,27 +77,34 @@ public class RaceTests
 	}
 
 	[Theory]
-	[InlineData("axis Horizontal 1;run 20", "Play Games: sent 33", "YOU WON!", "You finished first")]
-	[InlineData("run 20", "Play Games: sent 35", "YOU LOST!", "")]
-	[InlineData("run 1;opponent send 33", null, "YOU LOST!", "")]
-	[InlineData("run 1;opponent send 34", null, "YOU WON!", "Opponent quit the race")]
-	[InlineData("run 1;opponent send 35", null, "YOU WON!", "Opponent was destroyed")]
-	[InlineData("run 1;click OnQuitClicked", "Play Games: sent 34", "YOU LOST!", "")]
-	[InlineData("run 1;opponent leave", "Play Games: sent 34", "YOU LOST!", "")]
+	[InlineData("opponent send 31;axis Horizontal 1;run 20", "Play Games: sent 33", "YOU WON!", "You finished first")]
+	[InlineData("opponent send 31;run 20", "Play Games: sent 35", "YOU LOST!", "")]
+	[InlineData("opponent send 31;run 1;opponent send 33", null, "YOU LOST!", "")]
+	[InlineData("opponent send 31;run 1;opponent send 34", null, "YOU WON!", "Opponent quit the race")]
+	[InlineData("opponent send 31;run 1;opponent send 35", null, "YOU WON!", "Opponent was destroyed")]
+	[InlineData("opponent send 31;run 3;show;click OnQuitClicked", "Play Games: sent 34", "YOU LOST!", "")]
+	[InlineData("opponent send 31;run 1;opponent leave", "Play Games: sent 34", "YOU LOST!", "")]
+	[InlineData("run 12", null, "DISCONNECTION!", "Disconnection occurred")]
 	public void EachEndShowsTheOutcomeCountsAWinAndReturnsToTheMenu(string end, string sent, string title, string reason)
 	{
 		HostProcess host = new HostProcess();
-		string output = host.Run(16, Then(Then(Race, "opponent send 31"), end.Split(';'))
-			.Concat(new[] { "show", "click NextLevel", "opponent join" }).ToArray());
+		string output = host.Run(16, Then(Race, end.Split(';'))
+			.Concat(new[] { "show", "click NextLevel", "opponent join", "click GoFromMainMenuToLevelSelect", "run 1", "show" }).ToArray());
 		bool won = title == "YOU WON!";
 		if (sent != null)
 			Assert.True(HasLine(output, sent), output);
-		string screen = Screens(output).Last();
+		string[] screens = Screens(output);
+		string screen = screens[screens.Length - 2];
 		Assert.StartsWith("RoundOverMultiplayer]", screen);
 		Assert.Contains("GuiTitle text=\"" + title + "\"", screen);
 		Assert.Contains("GuiReason text=\"" + reason + "\"", screen);
+		// A race quit from the pause menu shows the score the HUD had.
+		if (screens.Length == 3)
+			Assert.Contains("GuiScore text=\"score:" + Regex.Match(screens[0], "GuiScore text=\"([0-9]+)\"").Groups[1].Value + "\"", screen);
 		Assert.Contains("Loading scene MainMenu", screen);
 		Assert.Contains("Play Games: no room to join", screen);
+		// Time runs again in the menu, however the race ended.
+		Assert.Equal("LevelSelectPanel", Read.Line(Read.Lines(screens.Last()), "LevelSelectPanel"));
 		Assert.Equal(won ? 1 : 0, SavedMultiplayerWins(host.Data));
 		string shop = host.Run(16, "click LoadGame", "click GoFromHelpToMainMenu", "run 1", "click GoFromMainMenuToShop", "run 1", "show");
 		Assert.Contains("BraveryPointText text=\"" + (won ? 5 : 3) + "\"", shop);

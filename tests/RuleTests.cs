@@ -58,11 +58,9 @@ public class RuleTests
 		Host.Command("run 0.1");
 		Assert.True(ball.X2Indicator.color.a > 0);
 		Assert.Equal(100, Star(ball));
-		Host.Command("run 5.1");
-		Star(ball);
-		Assert.Equal(50, Star(ball));
-		Host.Command("run 0.1");
+		Host.Command("run 6");
 		Assert.Equal(0, ball.X2Indicator.color.a);
+		Assert.Equal(50, Star(ball));
 	}
 
 	[Fact]
