@@ -1,6 +1,6 @@
 // Stand-in for the Chartboost ad plug-in: interstitials and the "more apps" page, "shown" by
 // printing a line and closed at once, so no view is ever left visible. It raises no events of
-// its own; the scripts' handlers are kept as subscribed.
+// its own.
 using System;
 using UnityEngine;
 
@@ -28,33 +28,11 @@ namespace ChartboostSDK
 
 	public static class Chartboost
 	{
-		private static Action<CBLocation> cacheInterstitialHandlers;
-		private static Action<CBLocation, int> completeRewardedVideoHandlers;
 		private static bool moreAppsCached;
 
-		public static event Action<CBLocation> didCacheInterstitial
-		{
-			add
-			{
-				cacheInterstitialHandlers += value;
-			}
-			remove
-			{
-				cacheInterstitialHandlers -= value;
-			}
-		}
+		public static event Action<CBLocation> didCacheInterstitial;
 
-		public static event Action<CBLocation, int> didCompleteRewardedVideo
-		{
-			add
-			{
-				completeRewardedVideoHandlers += value;
-			}
-			remove
-			{
-				completeRewardedVideoHandlers -= value;
-			}
-		}
+		public static event Action<CBLocation, int> didCompleteRewardedVideo;
 
 		/// <summary>
 		/// False: every view is closed as soon as it has been shown.

@@ -94,11 +94,6 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 				return displayName;
 			}
 		}
-
-		public override string ToString()
-		{
-			return displayName + " (" + participantId + ")";
-		}
 	}
 
 	/// <summary>
@@ -137,12 +132,9 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 	/// </summary>
 	public interface RealTimeMultiplayerListener
 	{
-		void OnRoomSetupProgress(float percent);
 		void OnRoomConnected(bool success);
 		void OnLeftRoom();
 		void OnParticipantLeft(Participant participant);
-		void OnPeersConnected(string[] participantIds);
-		void OnPeersDisconnected(string[] participantIds);
 		void OnRealTimeMessageReceived(bool isReliable, string senderId, byte[] data);
 	}
 }

@@ -20,7 +20,6 @@ namespace GooglePlayGames
 	public class PlayGamesPlatform : ISocialPlatform
 	{
 		private static readonly PlayGamesPlatform instance = new PlayGamesPlatform();
-		private static bool debugLogEnabled;
 
 		private readonly PlayGamesLocalUser user;
 		private readonly RealTimeMultiplayerClient realTime;
@@ -40,17 +39,7 @@ namespace GooglePlayGames
 			}
 		}
 
-		public static bool DebugLogEnabled
-		{
-			get
-			{
-				return debugLogEnabled;
-			}
-			set
-			{
-				debugLogEnabled = value;
-			}
-		}
+		public static bool DebugLogEnabled;
 
 		/// <summary>
 		/// Keeps the given configuration; a later call replaces it.

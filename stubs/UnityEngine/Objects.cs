@@ -73,23 +73,19 @@ namespace UnityEngine
 		internal List<Component> _components = new List<Component>();
 		internal bool _activeSelf = true;
 		internal bool _keep;
-		internal bool _prefab;
 		public Transform transform;
 
 		public GameObject(string name) : this(name, false) { }
-		public GameObject() : this("New Game Object") { }
 
 		internal GameObject(string name, bool prefab)
 		{
 			this.name = name;
-			_prefab = prefab;
 			transform = new Transform();
 			Attach(transform);
 			if (!prefab)
 				Engine.Register(this);
 		}
 
-		public bool activeSelf { get { return _activeSelf; } }
 		public bool active { get { return activeInHierarchy; } }
 
 		public bool activeInHierarchy
@@ -172,7 +168,6 @@ namespace UnityEngine
 		public override string name
 		{
 			get { return gameObject != null ? gameObject.name : base.name; }
-			set { if (gameObject != null) gameObject.name = value; else base.name = value; }
 		}
 
 		internal override bool IsDead() { return _destroyed || (!ReferenceEquals(gameObject, null) && gameObject._destroyed); }
@@ -249,7 +244,6 @@ namespace UnityEngine
 		public Vector3 eulerAngles
 		{
 			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value.x, value.y, value.z); }
 		}
 
 		/// <summary>Setting the parent keeps the world position and rotation.</summary>

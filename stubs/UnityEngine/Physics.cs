@@ -16,8 +16,6 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
-		public float mass = 1;
-		public bool useGravity = true;
 		Vector3 _Force;
 		Vector3 _Impulse;
 
@@ -31,9 +29,7 @@ namespace UnityEngine
 
 		internal void Integrate(float dt)
 		{
-			velocity += (_Force * dt + _Impulse) / mass;
-			if (useGravity)
-				velocity += Physics.gravity * dt;
+			velocity += _Force * dt + _Impulse + Physics.gravity * dt;
 			_Force = _Impulse = Vector3.zero;
 			transform.position += velocity * dt;
 		}
@@ -52,16 +48,13 @@ namespace UnityEngine
 
 	public class SphereCollider : Collider
 	{
-		public Vector3 center;
 		public float radius = 0.5f;
-
-		internal Vector3 WorldCentre() { return transform.position + transform.rotation * center; }
 
 		internal bool Overlaps(Collider other)
 		{
-			Vector3 c = WorldCentre();
+			Vector3 c = transform.position;
 			if (other is SphereCollider s)
-				return (s.WorldCentre() - c).magnitude <= radius + s.radius;
+				return (s.transform.position - c).magnitude <= radius + s.radius;
 			BoxCollider box = (BoxCollider)other;
 			// Into the box's own axes, then the nearest point of the box.
 			Vector3 local = Quaternion.Inverse(box.transform.rotation) * (c - box.transform.position) - box.center;
@@ -74,7 +67,6 @@ namespace UnityEngine
 	public class Collision
 	{
 		public GameObject gameObject;
-		public Collider collider;
 		public Vector3 relativeVelocity;
 	}
 
@@ -119,8 +111,8 @@ namespace UnityEngine
 			}
 			Rigidbody otherBody = other.GetComponent<Rigidbody>();
 			Vector3 relative = body.velocity - (otherBody != null ? otherBody.velocity : Vector3.zero);
-			mine.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = other.gameObject, collider = other, relativeVelocity = relative });
-			other.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = mine.gameObject, collider = mine, relativeVelocity = -relative });
+			mine.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = other.gameObject, relativeVelocity = relative });
+			other.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = mine.gameObject, relativeVelocity = -relative });
 		}
 	}
 }

@@ -37,7 +37,7 @@ namespace UnityEngine.UI
 	public class Button : Behaviour
 	{
 		public Graphic targetGraphic;
-		public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
+		public Image image { get { return targetGraphic as Image; } }
 	}
 
 	public class Toggle : Behaviour
