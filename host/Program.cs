@@ -155,7 +155,7 @@ public static class Host
 			realTime.OpponentInvite(w[2], w.Length > 3 && w[3] == "auto");
 			break;
 		case "send":
-			System.Collections.Generic.List<byte> bytes = new System.Collections.Generic.List<byte>();
+			List<byte> bytes = new List<byte>();
 			for (int i = 2; i < w.Length; i++)
 			{
 				if (w[i].Contains('.'))

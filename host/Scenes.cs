@@ -42,10 +42,8 @@ public static partial class Scenes
 
 	public static GameObject Ui(string name, GameObject parent = null)
 	{
-		GameObject go = new GameObject(name);
+		GameObject go = Obj(name, parent);
 		go.AddComponent<RectTransform>();
-		if (parent != null)
-			go.transform.parent = parent.transform;
 		go.transform.localPosition = Vector3.zero;
 		return go;
 	}

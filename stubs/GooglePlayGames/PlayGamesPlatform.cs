@@ -225,11 +225,7 @@ namespace GooglePlayGames
 				return;
 			}
 			invitations.Remove(invitationId);
-			DropRoomBeforeNewOne();
-			room = new Room();
-			room.Self = new Participant(JoinerId, LocalPlayerName);
-			room.Opponent = invitation.Inviter;
-			room.Listener = listener;
+			OpenRoom(JoinerId, invitation.Inviter, listener);
 			Debug.Log("Play Games: invitation " + invitationId + " accepted, joined " + invitation.Inviter.DisplayName + "'s room, waiting for it to connect");
 		}
 
@@ -381,20 +377,23 @@ namespace GooglePlayGames
 
 		private void OpenOwnRoom(RealTimeMultiplayerListener listener)
 		{
-			DropRoomBeforeNewOne();
-			room = new Room();
-			room.Self = new Participant(CreatorId, LocalPlayerName);
-			room.Opponent = new Participant(JoinerId, UnknownOpponentName);
-			room.Listener = listener;
+			OpenRoom(CreatorId, new Participant(JoinerId, UnknownOpponentName), listener);
 			Debug.Log("Play Games: room created, waiting for an opponent");
 		}
 
-		private void DropRoomBeforeNewOne()
+		/// <summary>
+		/// Leaves the room there is, then enters a new one as participant selfId.
+		/// </summary>
+		private void OpenRoom(string selfId, Participant opponent, RealTimeMultiplayerListener listener)
 		{
 			if (room != null)
 			{
 				LeaveRoom();
 			}
+			room = new Room();
+			room.Self = new Participant(selfId, LocalPlayerName);
+			room.Opponent = opponent;
+			room.Listener = listener;
 		}
 
 		private static string HexWithLeadingSpace(byte[] data)
