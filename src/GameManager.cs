@@ -532,6 +532,7 @@ public class GameManager : MonoBehaviour {
 			if (this != _Instance)
 			{
 				Destroy(this.gameObject);
+				return;
 			}
 			
 		}

@@ -77,9 +77,8 @@ public class LevelManager : MonoBehaviour, ReplaysListener
 	{
 		if (Input.GetKeyDown(KeyCode.Escape))
 		{
-			// A multiplayer pause never sets timeScale to 0, so Escape during a match pauses again
-			// instead of resuming.
-			if (Time.timeScale == 0)
+			// A multiplayer pause never sets timeScale to 0, so _Paused tells that it is open.
+			if (Time.timeScale == 0 || _Paused)
 			{
 				// resume the game
 				OnResumeClicked();

@@ -102,9 +102,7 @@ public class MultiplayerIngameController:
 					}
 				}
 			}
-				// Extrapolates the opponent between 10 Hz updates. The velocity is the per-update
-				// change but is multiplied by deltaTime, so the ghost moves that distance per
-				// second.
+				// Extrapolates the opponent between 10 Hz updates, at the pace of the last one.
 				OtherPlayerPosition += _OtherPlayerVelocity * Time.deltaTime;
 				OtherPlayerRotation += _OtherPlayerRotationalVelocity * Time.deltaTime;
 
@@ -141,9 +139,14 @@ public class MultiplayerIngameController:
 	}
 	public void	GameDisconnected()
 	{
+		// A race that has already ended keeps its result.
+		if ( Mode == eMode.Finished )
+		{
+			return;
+		}
 		SendQuit();
 		PlayerController player = Player.GetComponent<PlayerController>();
-		GameManager.Instance.LevelWon = GameManager.eWinType.Lost;
+		GameManager.Instance.LevelWon = GameManager.eWinType.Disconnected;
 		player.FinishedMultiplayer();
 	}	
 	public void	MessageReceived( bool isReliable, string senderId, byte[] data )
@@ -173,12 +176,12 @@ public class MultiplayerIngameController:
 			break;
 		case 0x32:
 			float new_position = System.BitConverter.ToSingle( data, 1 );
-			// Stores the delta since the last known position; Update integrates it to smooth the
-			// ghost's motion.
-			_OtherPlayerVelocity = new_position - OtherPlayerPosition;
+			// The delta since the last known position, per second at 10 updates a second; Update
+			// integrates it to smooth the ghost's motion.
+			_OtherPlayerVelocity = ( new_position - OtherPlayerPosition ) * 10;
 			float new_rotation = System.BitConverter.ToSingle( data, 5 );
 			// DeltaAngle takes the short way round, so 350 to 10 degrees gives +20, not -340.
-			_OtherPlayerRotationalVelocity = Mathf.DeltaAngle( OtherPlayerRotation, new_rotation );
+			_OtherPlayerRotationalVelocity = Mathf.DeltaAngle( OtherPlayerRotation, new_rotation ) * 10;
 			break;
 		// The opponent reached the end first, so this side loses.
 		case 0x33:	// Player has finished the level
@@ -249,6 +252,7 @@ public class MultiplayerIngameController:
 		GameManager.DebugLog( "####################################################" );
 		byte[] message = _UpdateMessage.ToArray();
 		GameManager.MultiplayerController.SendMessage( true, message );
+		Mode = eMode.Finished;
 	}
 	/// <summary>
 	/// Tell the other player I've quit, so they win
@@ -262,6 +266,7 @@ public class MultiplayerIngameController:
 		GameManager.DebugLog( "####################################################" );
 		byte[] message = _UpdateMessage.ToArray();
 		GameManager.MultiplayerController.SendMessage( true, message );
+		Mode = eMode.Finished;
 	}
 	/// <summary>
 	/// Tell the other player I've killed myself, so they win
@@ -275,5 +280,6 @@ public class MultiplayerIngameController:
 		GameManager.DebugLog( "####################################################" );
 		byte[] message = _UpdateMessage.ToArray();
 		GameManager.MultiplayerController.SendMessage( true, message );
+		Mode = eMode.Finished;
 	}
 }

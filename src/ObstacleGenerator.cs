@@ -264,7 +264,7 @@ public class ObstacleGenerator : MonoBehaviour
 
 				// Every DoubleSectionSpacing rings a second platform is added at right angles;
 				// Start reserves mesh space for it.
-				if ( next_element_gap == DoubleSectionSpacing )
+				if ( next_element_gap >= DoubleSectionSpacing )
 				{
 					GeneratePlatform( n, ring_radius, base_height + (((float)n / (float)(_TunnelGenerator.RingCount)) * base_height * 0.5f), platform_size, angle + 90,  new Vector3( 0,
 					                                                                                                                           -0.5f,

@@ -601,7 +601,7 @@ public class PlayerController : MonoBehaviour
         {
             _Shields -= damage;
         }
-        if (_Shields <= 0)
+        if (_Shields <= 0 && !_Killed)
         {
             // Stops FixedUpdate. Killed runs a second later so the hit can still be seen.
             _Killed = true;
@@ -859,6 +859,7 @@ public class PlayerController : MonoBehaviour
 
     public void FinishedMultiplayer()
     {
+        _MultiplayerIngameController.Mode = MultiplayerIngameController.eMode.Finished;
         Time.timeScale = 1f;
         UpdateStats();
         GameManager.Instance.RoundComplete();

@@ -159,7 +159,7 @@ public class SocialController : MonoBehaviour
 		if ( !IsSocialLoggedIn() ) return;
 
 		// The flag is set before reporting, so repeat calls in a session skip the network call.
-		// The callback saves it.
+		// The callback clears it again if the report failed, and saves it.
 		if ( AchievmentAwarded[(int)ach] )
 		{
 			return;
@@ -171,7 +171,7 @@ public class SocialController : MonoBehaviour
 
 		string id = GetAchievementID((int)ach);
 		Social.ReportProgress(id, 100.0f, delegate(bool success) {
-			AchievmentAwarded[(int)ach] = true;
+			AchievmentAwarded[(int)ach] = success;
 			GameManager.Instance.SaveGame();
 		});
 	}

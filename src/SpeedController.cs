@@ -7,7 +7,7 @@ public class SpeedController : MonoBehaviour
 {
 	public GameObject _Player;
 
-	private float _Speed;
+	private float _Speed = 1.0f;
 	private TunnelGenerator _TunnelGenerator;
 	private float _Angle;
 	private float _Range;

@@ -140,7 +140,7 @@ public class TunnelGenerator : MonoBehaviour {
 
 
 		/// <summary>
-		/// Indexed by Mode-1, so only Modes 1 to 8 have an entry.
+		/// Indexed by Mode-1 for Modes 1 to 8; Mode 0 reads Mode 1's entry and Mode 9 Mode 8's.
 		/// </summary>
 		float[] max_radius = {20,5,5,5,5,10,10,5 }; 
 		
@@ -190,7 +190,7 @@ public class TunnelGenerator : MonoBehaviour {
 	}
 
 	public float GetTunnelSegmenMaxRadius() {
-		return RingRadius + max_radius[Mode-1];
+		return RingRadius + max_radius[Mathf.Clamp(Mode-1, 0, max_radius.Length-1)];
 	}
 
 	/// <summary>

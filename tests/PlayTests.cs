@@ -18,6 +18,8 @@ public class PlayTests
 		Assert.Contains("Loading scene Dropper1", output);
 		Assert.Equal("RightIndicator sprite=RightPressed alpha=1", Read.Line(s[0], "RightIndicator"));
 		Assert.Equal("LeftIndicator sprite=LeftPressed alpha=1", Read.Line(s[1], "LeftIndicator"));
+		// Pickups rise towards the ball.
+		Assert.True(Y(s[1], "SpeedPickup(Clone)") > Y(s[0], "SpeedPickup(Clone)"));
 		// Holding Vertical spends one boost, not all three.
 		Assert.Equal("GuiBoost3 sprite=GuiBoost3 alpha=0", Read.Line(s[2], "GuiBoost3"));
 		Assert.Equal("GuiBoost2 sprite=GuiBoost2 alpha=1", Read.Line(s[2], "GuiBoost2"));
@@ -33,6 +35,11 @@ public class PlayTests
 		output = host.Run(16, "click LoadGame", "click GoFromMainMenuToSettings", "set TouchToggle on",
 			"click StartLevel 1", "touch 100 540", "run 0.1", "show");
 		Assert.Equal("LeftIndicator sprite=LeftPressed alpha=1", Read.Line(Read.Shows(output)[0], "LeftIndicator"));
+	}
+
+	static float Y(string[] show, string name)
+	{
+		return float.Parse(Read.Line(show, name).Split(", ")[1], System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	[Fact]

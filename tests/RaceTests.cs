@@ -69,8 +69,9 @@ public class RaceTests
 		int updates = Regex.Matches(output.Substring(start, ghost - start), "Play Games: sent 32 ").Count;
 		Assert.InRange(updates, 9, 11);
 		string hud = Screens(output).Last();
-		// The ghost moves on at the reported pace: 100 down and 90 degrees round a second.
-		Assert.Contains("Player2 position=(-30.9, -120.0, 10.0)", hud);
+		// The ghost moves on at the reported pace, a report's change each tenth of a second:
+		// 1000 down and 900 degrees round a second.
+		Assert.Contains("Player2 position=(0.0, -1200.0, -32.5)", hud);
 		Assert.Contains("BehindIcon", hud);
 		Assert.DoesNotContain("AheadIcon", hud);
 		Assert.Matches("HowMuchText text=\"[1-9][0-9]*\"", hud);
@@ -83,7 +84,7 @@ public class RaceTests
 	[InlineData("opponent send 31;run 1;opponent send 34", null, "YOU WON!", "Opponent quit the race")]
 	[InlineData("opponent send 31;run 1;opponent send 35", null, "YOU WON!", "Opponent was destroyed")]
 	[InlineData("opponent send 31;run 3;show;click OnQuitClicked", "Play Games: sent 34", "YOU LOST!", "")]
-	[InlineData("opponent send 31;run 1;opponent leave", "Play Games: sent 34", "YOU LOST!", "")]
+	[InlineData("opponent send 31;run 1;opponent leave", "Play Games: sent 34", "DISCONNECTION!", "Disconnection occurred")]
 	[InlineData("run 12", null, "DISCONNECTION!", "Disconnection occurred")]
 	public void EachEndShowsTheOutcomeCountsAWinAndReturnsToTheMenu(string end, string sent, string title, string reason)
 	{

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -98,6 +99,33 @@ public class RuleTests
 		ball.HitSpeedPickup();
 		Host.Command("run 0.1");
 		Assert.Equal(1, ball.GuiBoosts[0].color.a);
+	}
+
+	[Fact]
+	public void EverySixteenthRingHasASecondPlatformEvenAfterAChamber()
+	{
+		_Session.NewRound();
+		int doubled = Engine.SceneObjects().Where(o => o.name.StartsWith("collider")).GroupBy(o => o.name).Count(g => g.Count() == 2);
+		Assert.True(doubled > 1, doubled.ToString());
+	}
+
+	[Fact]
+	public void TwoHitsInTheKillingStepEndTheRaceOnce()
+	{
+		_Session.NewRound();
+		foreach (string line in new[] { "click OnQuitClicked", "click LoginSocial", "click GoFromMainMenuToMultiplayer", "run 1",
+			"click CreateQuickGame", "opponent join", "run 1", "click StartLevel 3", "opponent send 31", "run 0.1" })
+			Host.Command(line);
+		PlayerController ball = UnityEngine.Object.FindObjectOfType<PlayerController>();
+		TextWriter console = Console.Out;
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		ball.ApplyDamage(4);
+		ball.ApplyDamage(1);
+		Host.Command("run 1.1");
+		Console.SetOut(console);
+		Host.Command("click NextLevel");
+		Assert.Equal(1, output.ToString().Split("Play Games: sent 35").Length - 1);
 	}
 
 	[Fact]
