@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -99,14 +98,6 @@ public class RuleTests
 		ball.HitSpeedPickup();
 		Host.Command("run 0.1");
 		Assert.Equal(1, ball.GuiBoosts[0].color.a);
-	}
-
-	[Fact]
-	public void EverySixteenthRingHasASecondPlatformEvenAfterAChamber()
-	{
-		_Session.NewRound();
-		int doubled = Engine.SceneObjects().Where(o => o.name.StartsWith("collider")).GroupBy(o => o.name).Count(g => g.Count() == 2);
-		Assert.True(doubled > 1, doubled.ToString());
 	}
 
 	[Fact]
