@@ -359,8 +359,8 @@ public class ObstacleGenerator : MonoBehaviour
 		_TunnelGenerator = Tunnel.GetComponent<TunnelGenerator>();
 
 		// Mesh capacity follows the same counts GeneratePlatforms uses; if they drift apart the
-		// arrays overflow.
-		int loaded_chambers = _TunnelGenerator.RingCount / _TunnelGenerator.ChamberDistance;
+		// arrays overflow. Chambers only come before the last nine rings.
+		int loaded_chambers = (_TunnelGenerator.RingCount - 10) / _TunnelGenerator.ChamberDistance;
 		int numCount = _TunnelGenerator.RingCount / DoubleSectionSpacing;
 		max_platforms = _TunnelGenerator.RingCount - loaded_chambers + numCount - 9;
 		max_platforms++;	// Add one for the finish line
