@@ -1,5 +1,4 @@
 using UnityEngine;
-using ReplaysApi;
 
 public class Replays : MonoBehaviour
 {
