@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Xunit;
 
-/// <summary>J1 boot and J2 progress: starts of the game on one data folder.</summary>
+/// <summary>Boot and progress: starts of the game on one data folder.</summary>
 public class BootTests
 {
 	[Fact]

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
-/// <summary>J3 to J7: the main menu's screens, tips, settings and tunnels.</summary>
+/// <summary>The main menu's screens, tips, settings and tunnels.</summary>
 public class MenuTests
 {
 	static readonly string[] ToLevelSelect = { "click LoadGame", "click GoFromHelpToMainMenu", "run 1", "click GoFromMainMenuToLevelSelect", "run 1" };

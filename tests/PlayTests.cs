@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Xunit;
 
-/// <summary>The play jobs (J8-J10), driven through the host's typed commands on short tunnels.</summary>
+/// <summary>Play, driven through the host's typed commands on short tunnels.</summary>
 public class PlayTests
 {
 	[Fact]

@@ -5,7 +5,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>J11 race and J12 invitations, played through the host's opponent lines.</summary>
+/// <summary>Races and invitations, played through the host's opponent lines.</summary>
 public class RaceTests
 {
 	static readonly string[] SignedIn = { "click StartGame", "click GoFromHelpToMainMenu", "run 1" };

@@ -2,7 +2,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>J13 social and J14 ads and links, through the service stand-ins.</summary>
+/// <summary>Social, ads and links, through the service stand-ins.</summary>
 public class ServiceTests
 {
 	[Fact]
