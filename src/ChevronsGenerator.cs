@@ -44,7 +44,7 @@ public class ChevronsGenerator : MonoBehaviour {
 
 		float a = 0;
 
-		int ss = 0;
+		int segment = 0;
 			for (int i = 0; i < ring_count; i++)
 			{
 				colour = _TunnelGenerator.GetTunnelSegmentColour(length);
@@ -62,7 +62,7 @@ public class ChevronsGenerator : MonoBehaviour {
 			colour .g= colour.g + AddLighting > 255 ? (byte)255 : (byte) (colour.g + AddLighting);
 			colour .b= colour.b + AddLighting > 255 ? (byte)255 : (byte) (colour.b + AddLighting);
 				
-				a = ss * angle;;
+				a = segment * angle;
 				
 				// Near edge. Two vertices, at angle a and one segment further on.
 				for (int k = 0; k < 2; k++)
@@ -87,7 +87,7 @@ public class ChevronsGenerator : MonoBehaviour {
 			length -= 50;
 
 			
-			a = ss * angle;;
+			a = segment * angle;
                 for (int k = 0; k < 2; k++)
                 {
                     float x = r2 * Mathf.Sin(a) + centre2.x;
@@ -98,14 +98,14 @@ public class ChevronsGenerator : MonoBehaviour {
                     a += angle;
 				}
 
-			ss++;
+			segment++;
             // Net step per ring is -50 - (10 - 50) - 90 = -100. With ring_offset 20, ring 0 spans
             // 20 to -30 and ring 1 spans -80 to -130.
             length -= (ring_height-50);             // rising/falling
 			// Wraps the step index so angles stay within one turn.
-			if (ss >= ring_segment_count -1)
+			if (segment >= ring_segment_count -1)
 			{
-				ss = 0;
+				segment = 0;
 			}
 				length -= ring_spacing;
             

@@ -553,7 +553,7 @@ public class GameManager : MonoBehaviour {
 		LoadBravery();
 		
 	}
-	public void AwardGravery(int points)
+	public void AwardBravery(int points)
 	{
 		// Goes through the Bravery setter, so the total is capped at 100 and saved.
 		Bravery+= points;

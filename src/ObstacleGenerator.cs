@@ -116,34 +116,34 @@ public class ObstacleGenerator : MonoBehaviour
 		
 		// Vertex rotation uses radians, while the collider below uses degrees with the sign
 		// flipped so both line up.
-		float tangle = angle * 2 * Mathf.PI / 360;	// Deg to Rads
+		float angle_rad = angle * 2 * Mathf.PI / 360;	// Deg to Rads
 		
 		Color32 colour = _TunnelGenerator.GetTunnelSegmentColour( y2 );
 		
 		// Construct two triangles per plane for the top and 2 sides.
-		vertices[next_v++] = Rotate( x1, y1, z1, tangle, offset, centre );	// Top
-		vertices[next_v++] = Rotate( x2, y1, z1, tangle, offset, centre );
-		vertices[next_v++] = Rotate( x2, y1, z2, tangle, offset, centre );
-		vertices[next_v++] = Rotate( x1, y1, z2, tangle, offset, centre );
+		vertices[next_v++] = Rotate( x1, y1, z1, angle_rad, offset, centre );	// Top
+		vertices[next_v++] = Rotate( x2, y1, z1, angle_rad, offset, centre );
+		vertices[next_v++] = Rotate( x2, y1, z2, angle_rad, offset, centre );
+		vertices[next_v++] = Rotate( x1, y1, z2, angle_rad, offset, centre );
 		colours[next_c++] = new Color32( colour.r, colour.g, colour.b, colour.a );
 		colours[next_c++] = new Color32( colour.r, colour.g, colour.b, colour.a );
 		colours[next_c++] = new Color32( colour.r, colour.g, colour.b, colour.a );
 		colours[next_c++] = new Color32( colour.r, colour.g, colour.b, colour.a );
 
-		vertices[next_v++] = Rotate( x2, y1, z1, tangle, offset, centre );	// Side 1
-		vertices[next_v++] = Rotate( x1, y1, z1, tangle, offset, centre );
-		vertices[next_v++] = Rotate( x1, y2, z1, tangle, offset, centre );
-		vertices[next_v++] = Rotate( x2, y2, z1, tangle, offset, centre );
+		vertices[next_v++] = Rotate( x2, y1, z1, angle_rad, offset, centre );	// Side 1
+		vertices[next_v++] = Rotate( x1, y1, z1, angle_rad, offset, centre );
+		vertices[next_v++] = Rotate( x1, y2, z1, angle_rad, offset, centre );
+		vertices[next_v++] = Rotate( x2, y2, z1, angle_rad, offset, centre );
 		colours[next_c++] = new Color32( colour.r, colour.g, colour.b, colour.a );
 		colours[next_c++] = new Color32( colour.r, colour.g, colour.b, colour.a );
 		// Lower edges of the sides get half brightness, giving a cheap vertical shade.
 		colours[next_c++] = new Color32( (byte)(colour.r >> 1), (byte)(colour.g >> 1), (byte)(colour.b >> 1), colour.a );
 		colours[next_c++] = new Color32( (byte)(colour.r >> 1), (byte)(colour.g >> 1), (byte)(colour.b >> 1), colour.a );
 
-		vertices[next_v++] = Rotate( x1, y1, z2, tangle, offset, centre );	// Side 2
-		vertices[next_v++] = Rotate( x2, y1, z2, tangle, offset, centre );
-		vertices[next_v++] = Rotate( x2, y2, z2, tangle, offset, centre );
-		vertices[next_v++] = Rotate( x1, y2, z2, tangle, offset, centre );
+		vertices[next_v++] = Rotate( x1, y1, z2, angle_rad, offset, centre );	// Side 2
+		vertices[next_v++] = Rotate( x2, y1, z2, angle_rad, offset, centre );
+		vertices[next_v++] = Rotate( x2, y2, z2, angle_rad, offset, centre );
+		vertices[next_v++] = Rotate( x1, y2, z2, angle_rad, offset, centre );
 		colours[next_c++] = new Color32( colour.r, colour.g, colour.b, colour.a );
 		colours[next_c++] = new Color32( colour.r, colour.g, colour.b, colour.a );
 		colours[next_c++] = new Color32( (byte)(colour.r >> 1), (byte)(colour.g >> 1), (byte)(colour.b >> 1), colour.a );
@@ -258,7 +258,7 @@ public class ObstacleGenerator : MonoBehaviour
 				
 				Vector3 ring_centre = _TunnelGenerator.GetTunnelSegmenCentre( spawn_y );
 				float ring_radius = _TunnelGenerator.GetTunnelSegmenRadius( spawn_y, true ) * 1.2f;
-				GeneratePlatform( n, ring_radius, base_height + (((float)n / (float)(_TunnelGenerator.RingCount)) * base_height), platform_size, angle, new Vector3( 0,
+				GeneratePlatform( n, ring_radius, base_height + (((float)n / _TunnelGenerator.RingCount) * base_height), platform_size, angle, new Vector3( 0,
 				                                                                                                                    0,
 				                                                                                                                    GetRandomRange (0, spawn_range_z)), ring_centre);
 
@@ -266,7 +266,7 @@ public class ObstacleGenerator : MonoBehaviour
 				// Start reserves mesh space for it.
 				if ( next_element_gap >= DoubleSectionSpacing )
 				{
-					GeneratePlatform( n, ring_radius, base_height + (((float)n / (float)(_TunnelGenerator.RingCount)) * base_height * 0.5f), platform_size, angle + 90,  new Vector3( 0,
+					GeneratePlatform( n, ring_radius, base_height + (((float)n / _TunnelGenerator.RingCount) * base_height * 0.5f), platform_size, angle + 90,  new Vector3( 0,
 					                                                                                                                           -0.5f,
 					                                                                                                                           GetRandomRange (0, spawn_range_z)), ring_centre);
 
@@ -361,8 +361,8 @@ public class ObstacleGenerator : MonoBehaviour
 		// Mesh capacity follows the same counts GeneratePlatforms uses; if they drift apart the
 		// arrays overflow. Chambers only come before the last nine rings.
 		int loaded_chambers = (_TunnelGenerator.RingCount - 10) / _TunnelGenerator.ChamberDistance;
-		int numCount = _TunnelGenerator.RingCount / DoubleSectionSpacing;
-		max_platforms = _TunnelGenerator.RingCount - loaded_chambers + numCount - 9;
+		int double_sections = _TunnelGenerator.RingCount / DoubleSectionSpacing;
+		max_platforms = _TunnelGenerator.RingCount - loaded_chambers + double_sections - 9;
 		max_platforms++;	// Add one for the finish line
 
 		vertices = new Vector3[4 * 3 * (max_platforms)];

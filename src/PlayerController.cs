@@ -168,20 +168,20 @@ public class PlayerController : MonoBehaviour
             _HowMuchText = GameObject.Find("HowMuchText").GetComponent<Text>();
         }
 
-        AudioSource[] te = GameManager.Instance.AudioSources;
+        AudioSource[] aud = GameManager.Instance.AudioSources;
 
-        _EngineAudio = te[GameManager.SFX_ENGINE];
-        _HitAudio = te[GameManager.SFX_HIT];
-        _BoostAudio = te[GameManager.SFX_BOOST];
-        _ScorePickupAudio = te[GameManager.SFX_SCORE_PICKUP];
-        _ShieldPickupAudio = te[GameManager.SFX_SHIELD_PICKUP];
-        _TrainHornAudio = te[GameManager.SFX_HORN];
-        _WindAudio = te[GameManager.SFX_WIND];
-        _WooshAudio = te[GameManager.SFX_WOOSH];
-        _YeahaAudio = te[GameManager.SFX_YEAHA];
-        _LetsGoAudio = te[GameManager.SFX_LETSGO];
-        _DoubleScoreAudio = te[GameManager.SFX_DOUBLESCORE];
-        _AsteroidAudio = te[GameManager.SFX_ASTEROIDS];
+        _EngineAudio = aud[GameManager.SFX_ENGINE];
+        _HitAudio = aud[GameManager.SFX_HIT];
+        _BoostAudio = aud[GameManager.SFX_BOOST];
+        _ScorePickupAudio = aud[GameManager.SFX_SCORE_PICKUP];
+        _ShieldPickupAudio = aud[GameManager.SFX_SHIELD_PICKUP];
+        _TrainHornAudio = aud[GameManager.SFX_HORN];
+        _WindAudio = aud[GameManager.SFX_WIND];
+        _WooshAudio = aud[GameManager.SFX_WOOSH];
+        _YeahaAudio = aud[GameManager.SFX_YEAHA];
+        _LetsGoAudio = aud[GameManager.SFX_LETSGO];
+        _DoubleScoreAudio = aud[GameManager.SFX_DOUBLESCORE];
+        _AsteroidAudio = aud[GameManager.SFX_ASTEROIDS];
 
         _Body = GetComponent<Rigidbody>();
         _TunnelGenerator = Tunnel.GetComponent<TunnelGenerator>();
@@ -405,7 +405,7 @@ public class PlayerController : MonoBehaviour
         if (_AccelX < -0.1f)
             _AccelX = -0.1f;
 
-        _Angle += (float)(_AccelX);
+        _Angle += _AccelX;
 
         _EngineAudio.pitch = forward_speed / 2;
 
@@ -419,11 +419,11 @@ public class PlayerController : MonoBehaviour
 
         // The aspect ratio is floored at 1.5. At 16:9 the field of view runs from about 90 at
         // speed 1 to about 144 at speed 10.
-        float radiosity = (float)Screen.width / (float)Screen.height;
-        if (radiosity < 1.5f)
-            radiosity = 1.5f;
+        float aspect = (float)Screen.width / Screen.height;
+        if (aspect < 1.5f)
+            aspect = 1.5f;
 
-        _Camera.fieldOfView = 150 / radiosity + forward_speed * 6;
+        _Camera.fieldOfView = 150 / aspect + forward_speed * 6;
 
         Vector3 tunnel_centre = _TunnelGenerator.GetTunnelSegmenCentre(pos.y);
 
@@ -436,8 +436,7 @@ public class PlayerController : MonoBehaviour
 
         // A factor of 1 returns tunnel_centre, so the ball snaps to its ring position each step.
         transform.position = Vector3.Lerp(pos, tunnel_centre, 1.0f);
-        // 57.29578 converts radians to degrees.
-        transform.rotation = Quaternion.Euler(0, -(ball_angle * 57.29578f + 180), 0);
+        transform.rotation = Quaternion.Euler(0, -(ball_angle * Mathf.Rad2Deg + 180), 0);
 
         float newY = _ObstacleGenerator.GetPlatformPosition(transform.position.y);
         int type = _ObstacleGenerator.GetPlatformType(transform.position.y);
@@ -550,7 +549,7 @@ public class PlayerController : MonoBehaviour
 
         // Lead in metres, positive when this player is further down. At y = -500 against -300 it
         // is 50 - 30 = 20. The cast truncates toward zero, so under 1 m shows as level.
-        int ahead_behind = (int)(-_Body.transform.position.y / 10 - -MultiplayerIngameController.OtherPlayerPosition / 10);
+        int ahead_behind = (int)(-_Body.transform.position.y / 10 + MultiplayerIngameController.OtherPlayerPosition / 10);
         if (ahead_behind > 0)
         {
             _AheadIcon.SetActive(true);

@@ -7,10 +7,9 @@ public class Utility : MonoBehaviour {
 	/// </summary>
 	public static float GetOSVersion() {
 		
-		float VersionMajor = 0;
 	
 		
-		return VersionMajor;
+		return 0;
 		
 	}
 }
