@@ -51,7 +51,7 @@ public class ChevronsGenerator : MonoBehaviour {
 			centre = _TunnelGenerator.GetTunnelSegmenCentre(length);
 			centre2 = _TunnelGenerator.GetTunnelSegmenCentre(length - ring_height);
 				float r = _TunnelGenerator.GetTunnelSegmenRadius(length, true  );
-            float r2 = _TunnelGenerator.GetTunnelSegmenRadius(length - 10, true);
+            float r2 = _TunnelGenerator.GetTunnelSegmenRadius(length - ring_height, true);
             // Pulled 1.5 units in from the tunnel radius so the quad sits inside the wall.
             r -= 1.5f;
 			r2 -= 1.5f;
