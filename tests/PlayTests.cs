@@ -35,6 +35,17 @@ public class PlayTests
 		output = host.Run(16, "click LoadGame", "click GoFromMainMenuToSettings", "set TouchToggle on",
 			"click StartLevel 1", "touch 100 540", "run 0.1", "show");
 		Assert.Equal("LeftIndicator sprite=LeftPressed alpha=1", Read.Line(Read.Shows(output)[0], "LeftIndicator"));
+
+		// A 60-ring tunnel has second platforms; it still builds whole, and steered clear of its
+		// platforms the ball reaches the finish line.
+		List<string> lines = new List<string> { "click LoadGame", "click StartLevel 1" };
+		string[] steer = "0 7.5 1 0.5 0 3 1 0.5 0 5 -1 0.5 0 1 1 0.5 0 0.5 1 0.5 -1 0.5 1 0.5 0 1.5 1 1 0 1 -1 0.5 0 0.5 1 1 -1 0.5 0 1.5 -1 1 1 1 0 6.5".Split(' ');
+		for (int i = 0; i < steer.Length; i += 2)
+			lines.AddRange(new[] { "axis Horizontal " + steer[i], "run " + steer[i + 1] });
+		lines.Add("show");
+		output = new HostProcess().Run(60, lines.ToArray());
+		Assert.DoesNotContain("Exception", output);
+		Assert.Equal("GuiTitle text=\"DROP SUCCESS!\"", Read.Line(Read.Shows(output)[0], "GuiTitle"));
 	}
 
 	static float Y(string[] show, string name)
